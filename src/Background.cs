@@ -11,7 +11,7 @@ public class Background : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-	
+		StartCoroutine(GenerateBgs());
 	}
 	
 	// Update is called once per frame

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 /// Enemy walking a grid path: takes damage, slows in force fields, and splits on death if it is a
 /// fissioner.
 /// </summary>
-public class EnemyCell : MonoBehaviour {
+public class EnemyCell : MonoBehaviour, IPointerClickHandler {
 	public const int BASE_MAX_HP = 1000;
 	public const float NORMALSPEED = 55f;
 
@@ -269,7 +269,7 @@ public class EnemyCell : MonoBehaviour {
 	/// is CLEAN. It triggers a blast here and rolls a new next tower.
 	/// </summary>
 	public void OnPointerClick(PointerEventData eventData) {
-		if(GameInfo.instance.state != GameState.START) {
+		if(GameInfo.instance.state != GameState.PLAY) {
 			return;
 		}
 		
@@ -336,7 +336,7 @@ public class EnemyCell : MonoBehaviour {
 			}
 		}
 
-		if(Setting.mode==RunMode.EASY) {
+		if(Setting.mode==Setting.Mode.TUTORIAL) {
 			hp=hp/2;
 		}
 	}

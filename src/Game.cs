@@ -164,7 +164,7 @@ public class Game : MonoBehaviour {
 			}
 		}
 
-		if (Setting.mode == TowerMode.Newbie) {
+		if (Setting.mode == Setting.Mode.TUTORIAL) {
 			switch (randTowers) {
 			case 1:
 				randNumber = 0;
@@ -241,7 +241,7 @@ public class Game : MonoBehaviour {
 
 		// Newbie mode stops the game after each of the first six pieces to show its tutorial card.
 		// The card order matches the fixed draw order in RandNextTower.
-		if (Setting.mode == TowerMode.Newbie) {
+		if (Setting.mode == Setting.Mode.TUTORIAL) {
 			switch (randTowers) {
 			case 1:
 				GameInfo.instance.tutorialContent.SetActive (true);
@@ -905,7 +905,7 @@ public class Game : MonoBehaviour {
 
 	public void NextWave()
 	{
-		if (Setting.mode == TowerMode.Newbie && GameInfo.instance.wave >= 5)
+		if (Setting.mode == Setting.Mode.TUTORIAL && GameInfo.instance.wave >= 5)
 		{
 			TempTryPanel.instance.StopGame ();
 			return;
@@ -919,7 +919,7 @@ public class Game : MonoBehaviour {
 	private IEnumerator GenerateEnemies(int wave)
 	{
 		int maxEnemies = 10;
-		if (Setting.mode == TowerMode.Newbie)
+		if (Setting.mode == Setting.Mode.TUTORIAL)
 			maxEnemies = 5;
 
 		// The wave number mod 10 chooses the make-up, and every tenth wave is a boss. Case -1 is

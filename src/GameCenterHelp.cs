@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// SubmitScore and GetRank only record the request in st; HandleAuthenticated carries it out after
-/// sign-in, so the last call made before sign-in decides what runs.
+/// SubmitScore and GetRank record the request in st, show the waiting overlay and sign in;
+/// HandleAuthenticated carries it out after sign-in, so the last call made before sign-in decides
+/// what runs.
 /// </summary>
 public class GameCenterHelp {
 	private enum State{
@@ -19,10 +20,14 @@ public class GameCenterHelp {
     {
 		st = State.SUBMIT_SCORE;
 		score = sc;
+		Waiting.inst.StartCircle ();
+		Social.localUser.Authenticate (HandleAuthenticated);
     }
 
 	public static void GetRank() {
 		st = State.CHECK_RANK;
+		Waiting.inst.StartCircle ();
+		Social.localUser.Authenticate (HandleAuthenticated);
 	}
 
 	/// <summary>

@@ -136,7 +136,7 @@ public class GameInfo : MonoBehaviour {
         tutorialContent.SetActive(false);
 
         // Tutorial mode starts in STOP so the countdown and towers wait until the guide is closed.
-        if(Setting.mode == GameMode.TUTORIAL) {
+        if(Setting.mode == Setting.Mode.TUTORIAL) {
             tutorialPanel.SetActive(true);
             state = GameState.STOP;
         } else {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.IO;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Boot scene. It loads lang.txt, then goes to "Start" after 5 s or on StartGame, once a language
