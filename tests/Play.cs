@@ -46,11 +46,11 @@ public sealed class Play : IDisposable {
 	}
 
 	/// <summary>Sets up the board: the next piece becomes a copy of prefab, placed by a tap after its countdown.</summary>
-	public Play Place(GameObject prefab, int col, int row) {
+	public Play Place(GameObject prefab, int col, int row, string wait = "1.1") {
 		global::Game g = global::Game.instance;
 		UnityEngine.Object.Destroy(g.curNextTower);
 		g.curNextTower = (GameObject)UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
-		return Run("wait 1.1", "tap " + col + " " + row);
+		return Run("wait " + wait, "tap " + col + " " + row);
 	}
 
 	public void Dispose() {
