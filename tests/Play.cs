@@ -55,5 +55,6 @@ public sealed class Play : IDisposable {
 
 	public void Dispose() {
 		File.Delete(prefs);
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }
