@@ -94,7 +94,7 @@ public class BattleTests {
 		using Play p = Play.Game().Run("press Canvas/NextTime/Now");
 		Info.nextTimeCount = 1000;
 		Assert.Contains("Canvas/Life: Life: 19", p.Run("wait 19.5").Show());
-		Assert.True(Playing("reachend"));
+		Assert.True(Play.Playing("reachend"));
 		Info.wave = 9;
 		p.Run("wait 10", "press Canvas/NextTime/Now");
 		Info.nextTimeCount = 1000;
@@ -102,12 +102,6 @@ public class BattleTests {
 		Assert.Equal(10, Info.life);
 		p.Run("wait 1.5");
 		Assert.Equal(5, Info.life);
-	}
-
-	static bool Playing(string clip) {
-		foreach (AudioSource s in Audio.inst.GetComponents<AudioSource>())
-			if (s.isPlaying && s.clip.name == clip) return true;
-		return false;
 	}
 
 	[Fact]
@@ -178,7 +172,7 @@ public class BattleTests {
 			Assert.True(hurt.Count >= 2);
 			break;
 		case "Gun":
-			Assert.True(Playing("gunDamage"));
+			Assert.True(Play.Playing("gunDamage"));
 			break;
 		}
 	}

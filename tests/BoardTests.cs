@@ -5,17 +5,11 @@ using Xunit;
 public class BoardTests {
 	static Game G { get { return Game.instance; } }
 
-	static bool Playing(string clip) {
-		foreach (AudioSource s in Audio.inst.GetComponents<AudioSource>())
-			if (s.isPlaying && s.clip.name == clip) return true;
-		return false;
-	}
-
 	[Fact]
 	public void APieceGoesOnAnEmptyCellAfterItsCountdown() {
 		using Play p = Play.Menu().Run("seed 3", "press Canvas/Endless", "tap 4 4");
 		Assert.Contains("Canvas/Message: Wait for the countdown", p.Show());
-		Assert.True(Playing("cannot"));
+		Assert.True(Play.Playing("cannot"));
 		Assert.Equal(".  .  .  .  .  .  .  .  .  .", p.Row(4));
 		GameObject piece = G.curNextTower;
 		p.Run("wait 1.1", "tap 4 4");
@@ -126,7 +120,7 @@ public class BoardTests {
 	public void TheStoreKeepsAPieceAndSwapsItAfterTheCountdown() {
 		using Play p = Play.Menu().Run("press Canvas/Endless", "press Canvas/Exchange");
 		Assert.Null(G.curStoreTower);
-		Assert.Contains("Canvas/Message: 请等待CD", p.Show());
+		Assert.True(Play.Playing("cannot"));
 		GameObject first = G.curNextTower;
 		p.Run("wait 1.1", "press Canvas/Exchange");
 		Assert.Same(first, G.curStoreTower);

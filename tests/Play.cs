@@ -41,6 +41,13 @@ public sealed class Play : IDisposable {
 		return lines[Array.FindIndex(lines, l => l.StartsWith("panels:")) + 1 + row];
 	}
 
+	/// <summary>Whether the Audio object is playing that clip now.</summary>
+	public static bool Playing(string clip) {
+		foreach (AudioSource s in Audio.inst.GetComponents<AudioSource>())
+			if (s.isPlaying && s.clip.name == clip) return true;
+		return false;
+	}
+
 	public static T Find<T>(string path) {
 		return GameObject.Find(path).GetComponent<T>();
 	}
