@@ -77,7 +77,7 @@ public class TutorialTests {
 		p.Run("press Canvas/NextTime/Now");
 		Assert.Contains("TryPanel", p.Show());
 		Assert.Equal(GameState.STOP, Info.state);
-		Assert.Equal(0, G.toSpawnEnemies.Count);
+		Assert.Empty(G.toSpawnEnemies);
 		p.Run("press Canvas/StopPanel/Continue", "press Canvas/NextTime/Now", "press Canvas/Pause", "wait 30");
 		Assert.Equal(GameState.STOP, Info.state);
 		Assert.Contains("Canvas/Wave: Wave: 5", p.Show());
