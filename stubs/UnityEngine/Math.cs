@@ -7,9 +7,7 @@ namespace UnityEngine {
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public override string ToString() { return "(" + x + ", " + y + ")"; }
@@ -74,7 +72,6 @@ namespace UnityEngine {
 	public static class Mathf {
 		public const float PI = (float)Math.PI;
 		public static int Abs(int v) { return Math.Abs(v); }
-		public static float Abs(float v) { return Math.Abs(v); }
 		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static float Sqrt(float v) { return (float)Math.Sqrt(v); }
 		public static float Cos(float v) { return (float)Math.Cos(v); }
