@@ -111,8 +111,7 @@ namespace UnityEngine {
 			}
 			if (m == null) return;
 			try {
-				object result = m.Invoke(target, arg == null ? null : new object[] { arg });
-				if (result is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
+				m.Invoke(target, arg == null ? null : new object[] { arg });
 			} catch (TargetInvocationException ex) {
 				Debug.Log("Exception in " + type.Name + "." + name + ": " + ex.InnerException);
 			}
@@ -163,7 +162,6 @@ namespace UnityEngine {
 				c.destroyed = true;
 				c.go.components.Remove(c);
 			}
-			StopRoutines();
 		}
 
 		/// <summary>
