@@ -182,6 +182,11 @@ public class Host {
 		return b;
 	}
 
+	/// <summary>The fixed "How to play" label, set from the language file as a scene's SetLanguage does.</summary>
+	static void HowToLabel(Button b) {
+		Add<SetLanguage>(b.transform.FindChild("Text").gameObject).key = "show_howtoplay";
+	}
+
 	GameObject Panel(GameObject parent, string name, bool active = true) {
 		GameObject p = Obj(name, parent, 0, 0, active);
 		panels.Add(p);
@@ -289,7 +294,7 @@ public class Host {
 		Btn(info.stopPanel, "Continue", false, info.ContinueGame);
 		Btn(info.stopPanel, "Restart", false, info.RestartGame);
 		Btn(info.stopPanel, "Menu", false, info.BackMenu);
-		Btn(info.stopPanel, "HowTo", false, info.ShowHowToPlay);
+		HowToLabel(Btn(info.stopPanel, "HowTo", true, info.ShowHowToPlay));
 
 		info.endPanel = Panel(canvas, "EndPanel");
 		info.endPanelScore = Label(info.endPanel, "Score");
@@ -313,7 +318,7 @@ public class Host {
 		tutorial.howToPlay = how.gameObject;
 		tutorial.step = Obj("Step", tutorial.gameObject);
 		Btn(tutorial.gameObject, "Play", false, tutorial.PlayGame);
-		Btn(tutorial.gameObject, "HowTo", false, tutorial.ShowHowToPlay);
+		HowToLabel(Btn(tutorial.gameObject, "HowTo", true, tutorial.ShowHowToPlay));
 
 		TutorialContent card = Add<TutorialContent>(Panel(canvas, "TutorialContent"));
 		info.tutorialContent = card.gameObject;

@@ -274,7 +274,7 @@ public class EnemyCell : MonoBehaviour, IPointerClickHandler {
 		}
 		
 		if(Game.instance.countDown>0) {
-			GameInfo.instance.ShowErrorInfo("请等待CD");
+			GameInfo.instance.ShowErrorInfo(Language.inst.GetLang("wait_cd"));
 			return;
 		}
 		

@@ -1089,7 +1089,7 @@ public class Game : MonoBehaviour {
 	{
 		if (countDown > 0)
 		{
-			GameInfo.instance.ShowErrorInfo ("请等待CD");
+			GameInfo.instance.ShowErrorInfo (Language.inst.GetLang ("wait_cd"));
 			Audio.inst.Cannot ();
 			return;
 		}

@@ -182,6 +182,7 @@ public class BattleTests {
 		using Play p = Play.Game();
 		p.Place(G.gunTowerPres[0], 1, 1).Run("press Canvas/NextTime/Now", "wait 1.5", "press Canvas/Pause");
 		Assert.Contains("panels: StopPanel", p.Show());
+		Assert.Contains("Canvas/StopPanel/HowTo/Text: How to play", p.Show());
 		Vector3 at = First.transform.position;
 		long score = Info.score;
 		string count = Info.nextTime.text;

@@ -121,6 +121,7 @@ public class BoardTests {
 		using Play p = Play.Menu().Run("press Canvas/Endless", "press Canvas/Exchange");
 		Assert.Null(G.curStoreTower);
 		Assert.True(Play.Playing("cannot"));
+		Assert.Contains("Canvas/Message: Wait for the countdown", p.Show());
 		GameObject first = G.curNextTower;
 		p.Run("wait 1.1", "press Canvas/Exchange");
 		Assert.Same(first, G.curStoreTower);
