@@ -155,15 +155,13 @@ public class CannonTower : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops at the first in-range enemy in list order, so matched holds at most one and the
-	/// lowest-HP loop just takes it.
+	/// Gathers every in-range enemy in matched and targets the one with the lowest HP.
 	/// </summary>
 	void FindEnemy() {
 		List<GameObject> matched = new List<GameObject>();
 		for(int i=0;i<ga.inBattleEnemies.Count;i++) {
 			if(isEnemyInRange(ga.inBattleEnemies[i])) {
 				matched.Add(ga.inBattleEnemies[i]);
-				break;
 			}
 		}
 		int minHP=int.MaxValue;

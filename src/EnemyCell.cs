@@ -178,7 +178,7 @@ public class EnemyCell : MonoBehaviour, IPointerClickHandler {
 			}
 			if(one.GetComponent<ForceFieldTower>().isEnemyInRange(this.gameObject) == false) {
 				forceFieldTowers.Remove(one);
-				break;
+				continue;
 			}
 
 			if(one.GetComponent<ForceFieldTower>().GetSlowDown() > this.slowDown) {

@@ -12,6 +12,7 @@ public class ForceFieldTower : MonoBehaviour {
 	public GameObject bullet;
 
 	public bool hasEnemy;
+	Coroutine breath;
 
 	HashSet<GameObject> enemies = new HashSet<GameObject>();
 
@@ -173,8 +174,8 @@ public class ForceFieldTower : MonoBehaviour {
 			}
 		}
 		if (enemies.Count > 0) {
-			// Only the transition from empty to non-empty starts the breathing coroutine, so
-			// coroutines never stack while enemies stay in range.
+			// Only the transition from empty to non-empty starts the breathing coroutine, and it
+			// stops the one before, so coroutines never stack.
 			if (!hasEnemy) {
 				hasEnemy = true;
 				// The field is scaled to the radius in grid units, for example FORCEFIELD3 with
@@ -182,7 +183,10 @@ public class ForceFieldTower : MonoBehaviour {
 				// so a later change in level or bonus is picked up the next time the field
 				// reappears.
 				bullet.transform.localScale = new Vector3(GetRadius(),GetRadius(),1);
-				StartCoroutine(BulletBreath());
+				if (breath != null) {
+					StopCoroutine(breath);
+				}
+				breath = StartCoroutine(BulletBreath());
 			}
 
 			hasEnemy = true;

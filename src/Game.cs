@@ -116,6 +116,7 @@ public class Game : MonoBehaviour {
 	{
 		randTowers = 0;
 		lastShowTowerCell = null;
+		Destroy (curNextTower);
 		RandNextTower ();
 	}
 

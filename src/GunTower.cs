@@ -154,12 +154,11 @@ public class GunTower : MonoBehaviour {
     void FindEnemy() {
         List<GameObject> enemiesInCircle = new List<GameObject>();
 
-        // The break stops at the first enemy in range in list order, so the lowest-hp pass below
-        // sees at most one. If none is in range, targetEnemy stays null.
+        // Every enemy in range is gathered and the lowest-hp pass below takes the weakest. If none
+        // is in range, targetEnemy stays null.
         for (int i = 0; i < ga.inBattleEnemies.Count; i++) {
 			if (isEnemyInRange(ga.inBattleEnemies[i])) {
                 enemiesInCircle.Add(ga.inBattleEnemies[i]);
-                break;
             }
         }
 

@@ -118,7 +118,6 @@ public class LaserTower : MonoBehaviour {
 		for (int i = 0; i < ga.inBattleEnemies.Count; i++) {
 			if (isEnemyInRange (ga.inBattleEnemies [i])) {
 				_targets.Add (ga.inBattleEnemies [i]);
-				break;
 			}
 		}
 		int weakHp = int.MaxValue;

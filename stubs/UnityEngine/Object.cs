@@ -129,6 +129,7 @@ namespace UnityEngine {
 	public class MonoBehaviour : Component {
 		internal bool awoken, started;
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public void StopCoroutine(Coroutine routine) { routine.done = true; }
 	}
 
 	public class Coroutine {
