@@ -57,10 +57,10 @@ public class CannonTower : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Level relative to enum value 21; the interval and bullet level depend on this offset.
+	/// Level relative to CANNON1; the interval and bullet level depend on this offset.
 	/// </summary>
 	public int LevelDiff() {
-		return (int)tc.type - 21;
+		return tc.type - TowerType.CANNON1;
 	}
 
 	void TriggerBullet() {

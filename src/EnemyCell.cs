@@ -296,42 +296,42 @@ public class EnemyCell : MonoBehaviour, IPointerClickHandler {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2);
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
-				this.speed = 55f;
+				this.speed = NORMALSPEED;
 				break;
 			}
 			case EnemyType.FASTER: {
 				int BASE_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*35/100;
 				int BASE_ADD_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*35/100;
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
-				this.speed = 55f*1.5f;
+				this.speed = NORMALSPEED*1.5f;
 				break;
 			}
 			case EnemyType.FISSIONER: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
-				this.speed = 55f*1.2f;
+				this.speed = NORMALSPEED*1.2f;
 				break;
 			}
 			case EnemyType.FISSIONER_CHILD1: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
-				this.speed = 55f*1.2f;
+				this.speed = NORMALSPEED*1.2f;
 				break;
 			}
 			case EnemyType.FISSIONER_CHILD2: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
-				this.speed = 55f*1.2f;
+				this.speed = NORMALSPEED*1.2f;
 				break;
 			}
 			case EnemyType.BOSS: {
 				int BASE_MAX_HP_NEW = EnemyCell.BASE_MAX_HP;
 				int BASE_ADD_MAX_HP_NEW = EnemyCell.BASE_MAX_HP;
 				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
-				this.speed = 55f*0.8f;
+				this.speed = NORMALSPEED*0.8f;
 				break;
 			}
 		}

@@ -71,10 +71,10 @@ public class GunTower : MonoBehaviour {
 	}
 
     /// <summary>
-    /// The level is the TowerType's numeric value minus 15, so it depends on the enum's ordering.
+    /// The level counts from GUN1, so it depends on the enum's ordering.
     /// </summary>
     int LevelDiff() {
-        return (int)tc.type - 15;
+        return tc.type - TowerType.GUN1;
     }
 	
 
