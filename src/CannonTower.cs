@@ -146,8 +146,8 @@ public class CannonTower : MonoBehaviour {
 	/// </summary>
 	public bool isEnemyInRange(GameObject go) {
 		int radius = GetRadius();
-		Vector2 v2 = (Vector2)(this.transform.localPosition);
-		Vector2 v21 = (Vector2)ga.grid.transform.InverseTransformPoint(go.transform.position);
+		Vector2 v2 = this.transform.localPosition;
+		Vector2 v21 = ga.grid.transform.InverseTransformPoint(go.transform.position);
 		if((v2-v21).magnitude > radius) {
 			return false;
 		}

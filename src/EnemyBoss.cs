@@ -11,8 +11,8 @@ public class EnemyBoss : MonoBehaviour {
 		this.GetComponent<EnemyCell>().defend = 0.5f;
 
 		float bonus = ((float)GameInfo.instance.wave-1)/10;
-		int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP*10);
-		int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP*1);
+		int BASE_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*10;
+		int BASE_ADD_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*1;
 		this.GetComponent<EnemyCell>().hp = this.GetComponent<EnemyCell>().maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*bonus);
 	}
 	

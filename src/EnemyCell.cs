@@ -293,37 +293,37 @@ public class EnemyCell : MonoBehaviour, IPointerClickHandler {
 	public void SetHPSpeed() {
 		switch(enemyType) {
 			case EnemyType.NORMAL: {
-				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2);
-				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2);
-				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
+				int BASE_MAX_HP_NEW = EnemyCell.BASE_MAX_HP/2;
+				int BASE_ADD_MAX_HP_NEW = EnemyCell.BASE_MAX_HP/2;
+				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
 				this.speed = NORMALSPEED;
 				break;
 			}
 			case EnemyType.FASTER: {
 				int BASE_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*35/100;
 				int BASE_ADD_MAX_HP_NEW = EnemyCell.BASE_MAX_HP*35/100;
-				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
+				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
 				this.speed = NORMALSPEED*1.5f;
 				break;
 			}
 			case EnemyType.FISSIONER: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
-				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
+				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
 				this.speed = NORMALSPEED*1.2f;
 				break;
 			}
 			case EnemyType.FISSIONER_CHILD1: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
-				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
+				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
 				this.speed = NORMALSPEED*1.2f;
 				break;
 			}
 			case EnemyType.FISSIONER_CHILD2: {
 				int BASE_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
 				int BASE_ADD_MAX_HP_NEW = (int)(EnemyCell.BASE_MAX_HP/2 * 0.8f);
-				this.hp = this.maxHP = BASE_MAX_HP_NEW+(int)(BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10);
+				this.hp = this.maxHP = BASE_MAX_HP_NEW+BASE_ADD_MAX_HP_NEW*GameInfo.instance.wave/10;
 				this.speed = NORMALSPEED*1.2f;
 				break;
 			}

@@ -91,10 +91,10 @@ public class ForceFieldTower : MonoBehaviour {
 	/// <param name="go">Go.</param>
 	public bool isEnemyInRange(GameObject go){
 		int radius = GetRadius();
-		Vector2 cur = (Vector2)transform.localPosition;
+		Vector2 cur = transform.localPosition;
 		// The enemy is converted into grid-local space so it can be compared with this tower's
 		// localPosition. This assumes the tower sits directly in the grid.
-		Vector2 enemyPos = (Vector2)ga.grid.transform.InverseTransformPoint(go.transform.position);
+		Vector2 enemyPos = ga.grid.transform.InverseTransformPoint(go.transform.position);
 		if(( cur - enemyPos).magnitude > radius){
 			return false;
 		}

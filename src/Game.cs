@@ -286,25 +286,25 @@ public class Game : MonoBehaviour {
 	{
 		for (int i = 0; i < forceFieldTowerPres.Count; i++)
 		{
-			forceFieldTowerPres [i].GetComponent<TowerCell> ().type = (TowerType)(TowerType.FORCEFIELD1 + i);
+			forceFieldTowerPres [i].GetComponent<TowerCell> ().type = TowerType.FORCEFIELD1 + i;
 			forceFieldTowerPres [i].GetComponent<TowerCell> ().prefabIdx = i;
 			forceFieldTowerPres [i].GetComponent<TowerCell> ().pres = forceFieldTowerPres;
 		}
 		for (int i = 0; i < laserTowerPres.Count; i++)
 		{
-			laserTowerPres [i].GetComponent<TowerCell> ().type = (TowerType)(TowerType.LASER1 + i);
+			laserTowerPres [i].GetComponent<TowerCell> ().type = TowerType.LASER1 + i;
 			laserTowerPres [i].GetComponent<TowerCell> ().prefabIdx = i;
 			laserTowerPres [i].GetComponent<TowerCell> ().pres = laserTowerPres;
 		}
 		for (int i = 0; i < cannonTowerPres.Count; i++)
 		{
-			cannonTowerPres [i].GetComponent<TowerCell> ().type = (TowerType)(TowerType.CANNON1 + i);
+			cannonTowerPres [i].GetComponent<TowerCell> ().type = TowerType.CANNON1 + i;
 			cannonTowerPres [i].GetComponent<TowerCell> ().prefabIdx = i;
 			cannonTowerPres [i].GetComponent<TowerCell> ().pres = cannonTowerPres;
 		}
 		for (int i = 0; i < gunTowerPres.Count; i++)
 		{
-			gunTowerPres [i].GetComponent<TowerCell> ().type = (TowerType)(TowerType.GUN1 + i);
+			gunTowerPres [i].GetComponent<TowerCell> ().type = TowerType.GUN1 + i;
 			gunTowerPres [i].GetComponent<TowerCell> ().prefabIdx = i;
 			gunTowerPres [i].GetComponent<TowerCell> ().pres = gunTowerPres;
 		}
@@ -552,7 +552,7 @@ public class Game : MonoBehaviour {
 				() => {
 				// Laser types are the range from LASER1 up to but not including GUN1, so this
 				// relies on laser values sitting just before the gun values in TowerType.
-				if ((int)TowerType.LASER1 <= (int)tc.type && (int)tc.type < (int)TowerType.GUN1)
+				if (TowerType.LASER1 <= tc.type && tc.type < TowerType.GUN1)
 				{
 					tc.gameObject.GetComponent<LaserTower> ().DestroyThis ();
 				}

@@ -174,28 +174,28 @@ public class TowerCell : MonoBehaviour {
 		case TowerType.FORCEFIELD4:
 		case TowerType.FORCEFIELD5:
 		case TowerType.FORCEFIELD6:
-			return (int)type - (int)TowerType.FORCEFIELD1 + 1;
+			return type - TowerType.FORCEFIELD1 + 1;
 		case TowerType.LASER1:
 		case TowerType.LASER2:
 		case TowerType.LASER3:
 		case TowerType.LASER4:
 		case TowerType.LASER5:
 		case TowerType.LASER6:
-			return (int)type - (int)TowerType.LASER1 + 1;
+			return type - TowerType.LASER1 + 1;
 		case TowerType.GUN1:
 		case TowerType.GUN2:
 		case TowerType.GUN3:
 		case TowerType.GUN4:
 		case TowerType.GUN5:
 		case TowerType.GUN6:
-			return (int)type - (int)TowerType.GUN1 + 1;
+			return type - TowerType.GUN1 + 1;
 		case TowerType.CANNON1:
 		case TowerType.CANNON2:
 		case TowerType.CANNON3:
 		case TowerType.CANNON4:
 		case TowerType.CANNON5:
 		case TowerType.CANNON6:
-			return (int)type - (int)TowerType.CANNON1 + 1;
+			return type - TowerType.CANNON1 + 1;
 		}
 		return 0;
 	}
