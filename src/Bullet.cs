@@ -52,8 +52,7 @@ using DG.Tweening;
             // Angle360 measures from Vector3.up and returns 0..360, so a z-rotation of r points
             // the sprite's up axis along the flight line from srcWorldPos.
             float r = Angle360(Vector3.up, bulletDir);
-            Vector3 newEul = transform.localRotation.eulerAngles;
-            newEul = new Vector3(0, 0, r);
+            Vector3 newEul = new Vector3(0, 0, r);
             Quaternion newQuat = transform.localRotation;
             newQuat.eulerAngles = newEul;
             transform.localRotation = newQuat;
