@@ -143,7 +143,7 @@ public class Game : MonoBehaviour {
 
 	/// <summary>
 	/// Every tenth draw has a 2 in 4 chance of giving a special piece, a clean or a wild one, in
-	/// place of a basic tower. In Newbie mode the first six draws are fixed: the four basic types,
+	/// place of a basic tower. In tutorial mode the first six draws are fixed: the four basic types,
 	/// then wild, then clean.
 	/// </summary>
 	public void RandNextTower()
@@ -240,7 +240,7 @@ public class Game : MonoBehaviour {
 		nextTowerShadow.SetActive (false);
 		yield return null;
 
-		// Newbie mode stops the game after each of the first six pieces to show its tutorial card.
+		// Tutorial mode stops the game after each of the first six pieces to show its tutorial card.
 		// The card order matches the fixed draw order in RandNextTower.
 		if (Setting.mode == Setting.Mode.TUTORIAL) {
 			switch (randTowers) {
@@ -792,8 +792,8 @@ public class Game : MonoBehaviour {
 				{
 					// Both sides share the same H, so this only compares G values.
 					var old = surroundGrids [i].G + surroundGrids [i].H;
-					var cac = cur.G + 1 + surroundGrids [i].H;
-					if (cac < old)
+					var cost = cur.G + 1 + surroundGrids [i].H;
+					if (cost < old)
 					{
 						surroundGrids [i].G = cur.G + 1;
 						surroundGrids [i].parentGrid = cur;
@@ -834,14 +834,14 @@ public class Game : MonoBehaviour {
 
 	public GridCell FindMinGrid(List<GridCell> openList)
 	{
-		int hh = int.MaxValue;
+		int minCost = int.MaxValue;
 		GridCell minGC = null;
 		for (int i = 0; i < openList.Count; i++)
 		{
 			GridCell gc = openList [i];
-			if (gc.G + gc.H < hh)
+			if (gc.G + gc.H < minCost)
 			{
-				hh = gc.G + gc.H;
+				minCost = gc.G + gc.H;
 				minGC = gc;
 			}
 		}

@@ -193,8 +193,8 @@ public class GameInfo : MonoBehaviour {
         lifeText.text = Language.inst.GetLang("life") + life;
     }
 
-    public void AddScore(int txt) {
-        score += txt;
+    public void AddScore(int points) {
+        score += points;
         SetScore();
     }   
 

@@ -39,13 +39,13 @@ public class GunBullet : MonoBehaviour {
             q.eulerAngles = new Vector3(0, 0, deltaAngle);
             this.transform.localRotation = q;
 
-            Vector3 locatlDir = this.transform.localPosition-srcLocalPos;
+            Vector3 localDir = this.transform.localPosition-srcLocalPos;
 
 
-            Vector3 tailPos = tail.transform.localScale;
+            Vector3 tailSize = tail.transform.localScale;
             // Tail length grows with distance from the muzzle, minus 10, never below 0.
-            tailPos.y = Mathf.Max(0,locatlDir.magnitude - 10);
-            tail.transform.localScale = tailPos;
+            tailSize.y = Mathf.Max(0,localDir.magnitude - 10);
+            tail.transform.localScale = tailSize;
 
 
             dir = target.transform.localPosition - transform.localPosition;

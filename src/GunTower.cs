@@ -50,9 +50,9 @@ public class GunTower : MonoBehaviour {
 
                 // Interval is 0.4 + 0.08 × level seconds; level 3 gives 0.64 s, so higher levels
                 // fire more slowly.
-                float deltaTime1 = 0.4f + 0.08f * LevelDiff();
+                float fireInterval = 0.4f + 0.08f * LevelDiff();
 				
-                if(deltaTime >= deltaTime1){
+                if(deltaTime >= fireInterval){
                     deltaTime = 0;
 					TriggerBullet ();
                 }

@@ -8,14 +8,14 @@ public class LaserBullet : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Level sets the laser's width (x scale); its length is fixed at 100.
+	/// Sets the laser's width (x scale); its length is fixed at 100.
 	/// </summary>
-	public void FindEnemy(GameObject go, float level)
+	public void FindEnemy(GameObject go, float width)
 	{
 		enemy = go;		
 		Vector3 tmp = laser.transform.localScale;
 		tmp.y = 100;
-		tmp.x = level;
+		tmp.x = width;
 		laser.transform.localScale = tmp;
 	}	
 

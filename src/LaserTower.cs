@@ -72,10 +72,10 @@ public class LaserTower : MonoBehaviour {
 				bulletGo.GetComponent<LaserBullet> ().FindEnemy (targetEnemy, GetLaserWidth ());
 				// The set holds each ENEMY hit once, however many frames the ray crosses it, so an
 				// enemy takes at most one hit per shot.
-				RaycastHit2D[] hitts=Physics2D.RaycastAll(transform.position,targetEnemy.transform.position-transform.position);
-				for(int i=0;i<hitts.Length;i++){
-					if (hitts[i].collider.tag=="ENEMY") {
-						enemies.Add (hitts[i].collider.gameObject);
+				RaycastHit2D[] hits=Physics2D.RaycastAll(transform.position,targetEnemy.transform.position-transform.position);
+				for(int i=0;i<hits.Length;i++){
+					if (hits[i].collider.tag=="ENEMY") {
+						enemies.Add (hits[i].collider.gameObject);
 					}
 				}
 				// The timer only advances while a valid target is tracked.

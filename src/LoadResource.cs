@@ -13,7 +13,7 @@ public class LoadResource : MonoBehaviour {
 	private bool start;
 	// Use this for initialization
 	void Start () {
-		StartCoroutine(AlphaTheText());
+		StartCoroutine(LoadLanguage());
 	}
 	
 	// Update is called once per frame
@@ -25,7 +25,7 @@ public class LoadResource : MonoBehaviour {
 		}
 	}
 
-	IEnumerator AlphaTheText ()
+	IEnumerator LoadLanguage ()
 	{
 		string result= string.Empty;
 		string filePath=Path.Combine(Application.streamingAssetsPath,"lang.txt");
